@@ -43,9 +43,10 @@ namespace NewsInfo {
             catch (ChangeConflictException) {
                 foreach (ObjectChangeConflict occ in News.Instance.ChangeConflicts) {
                     // KeepChanges keeps this side's edited values and takes database values for
-                    // the rest, but nothing is submitted again after resolving.
+                    // the rest; the kept changes are then submitted again.
                     occ.Resolve(RefreshMode.KeepChanges);
                 }
+                News.Instance.SubmitChanges();
             }
             catch (Exception ex) {
                 throw ex;
