@@ -163,15 +163,17 @@ namespace Stubs {
 
         static void Write(BinaryWriter w, byte type, object value) {
             if (type == 0xE7) {
-                byte[] text = value == null ? null : Encoding.Unicode.GetBytes(Convert.ToString(value));
-                w.Write(text == null ? ulong.MaxValue : (ulong)text.Length);
-                if (text != null && text.Length > 0) {
+                if (value == null) {
+                    w.Write(ulong.MaxValue);
+                    return;
+                }
+                byte[] text = Encoding.Unicode.GetBytes(Convert.ToString(value));
+                w.Write((ulong)text.Length);
+                if (text.Length > 0) {
                     w.Write(text.Length);
                     w.Write(text);
                 }
-                if (text != null) {
-                    w.Write(0);
-                }
+                w.Write(0);
             } else if (value == null) {
                 w.Write((byte)0);
             } else if (type == 0x26) {
