@@ -43,22 +43,16 @@ namespace NewsInfo {
         }
 
 
-        static News instance = null;
-        static readonly Object padlock = new Object();
-
-
         /// <summary>
-        /// Double-checked lock so only one context is ever built; every caller, across all
-        /// requests, then shares this one DataContext, its identity cache and its pending changes.
+        /// One context a request, kept in its Items: a DataContext is not thread-safe, so no two
+        /// requests share its connection, its identity cache or its pending changes.
         /// </summary>
         public static News Instance {
             get {
+                News instance = (News)HttpContext.Current.Items[typeof(News)];
                 if (instance == null) {
-                    lock (padlock) {
-                        if (instance == null) {
-                            instance = new News(conn,xms);
-                        }
-                    }
+                    instance = new News(conn,xms);
+                    HttpContext.Current.Items[typeof(News)] = instance;
                 }
                 return instance;
             }

@@ -22,6 +22,10 @@ namespace NewsInfo {
                 // into the object.
                 return b.NewsID;
             } catch (Exception ex) {
+                // A failed insert is taken back, so that no later SubmitChanges tries it again.
+                if (News.Instance.GetChangeSet().Inserts.Contains(b)) {
+                    News.Instance.NewsInfo.DeleteOnSubmit(b);
+                }
                 throw ex;
             }
         }
@@ -34,9 +38,14 @@ namespace NewsInfo {
         /// </summary>
         public static void Update(NewsInfo b) {
             try {
-                // The argument is unused: any tracked change on the shared context is submitted,
-                // whichever object was passed. ContinueOnConflict tries every row before reporting
-                // conflicts.
+                // An entity this request's context does not track (built anew, or read in another
+                // request) is attached with the database's values as its original ones. Every
+                // tracked change of this request is then submitted; ContinueOnConflict tries every
+                // row before reporting conflicts.
+                if (News.Instance.NewsInfo.GetOriginalEntityState(b) == null) {
+                    News.Instance.NewsInfo.Attach(b);
+                    News.Instance.Refresh(RefreshMode.KeepCurrentValues, b);
+                }
                 News.Instance.SubmitChanges(ConflictMode.ContinueOnConflict);//改
                 //提交SQL语句
             }
@@ -62,8 +71,11 @@ namespace NewsInfo {
         /// <param name="id">Table.ID</param>
         public static NewsInfo Delete(int id) {
             try {
-                // Null when no row has this id; DeleteOnSubmit then throws.
+                // Null when no row has this id: nothing is deleted, and null is returned.
                 NewsInfo b = NewsInfoControl.GetModel(id);
+                if (b == null) {
+                    return null;
+                }
                 News.Instance.NewsInfo.DeleteOnSubmit(b);  //删
                 News.Instance.SubmitChanges();   //提交
                 return b;

@@ -32,7 +32,7 @@ namespace NewsInfo {
             host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", web);
         }
 
-        // Every call shares one News.Instance: each test tells its own rows by a title no other has.
+        // Every test shares one database: each tells its own rows by a title no other has.
         static string Mark() {
             return Guid.NewGuid().ToString("N");
         }
@@ -50,6 +50,7 @@ namespace NewsInfo {
         [Test]
         public void InsertReturnsTheNewIdAndStoresEveryField() {
             host.Run(() => {
+                Assert.Catch(() => NewsInfoControl.Insert(new NewsInfo { NewsTitle = Mark() }));   // no date: out of SQL Server's range
                 int before = Add(Mark(), Category.Sports).NewsID;
                 NewsInfo n = new NewsInfo { NewsTitle = Mark(), NewsData = new string('新', 5000), NewsDate = new DateTime(2026, 1, 2, 3, 4, 5), NewsCategory = Category.Fun };
                 int id = NewsInfoControl.Insert(n);
@@ -114,6 +115,11 @@ namespace NewsInfo {
                 n.NewsCategory = Category.Financial;
                 NewsInfoControl.Update(n);
                 Assert.AreEqual(1, NewsInfoControl.GetCount(m => m.NewsID == id && m.NewsTitle == title && m.NewsCategory == Category.Financial));
+                n.NewsTitle = Mark();   // an edit this request leaves unsaved
+                new Host().Run(() => {   // the next request saves an entity built anew, and no other request's edits
+                    NewsInfoControl.Update(new NewsInfo { NewsID = id, NewsTitle = title, NewsData = "new", NewsDate = n.NewsDate, NewsCategory = Category.Fun });
+                    Assert.AreEqual(1, NewsInfoControl.GetCount(m => m.NewsID == id && m.NewsTitle == title && m.NewsData == "new" && m.NewsCategory == Category.Fun));
+                });
             });
         }
 
@@ -137,13 +143,13 @@ namespace NewsInfo {
         }
 
         [Test]
-        public void DeleteRemovesTheRowOrThrows() {
+        public void DeleteRemovesTheRowOrReturnsNull() {
             host.Run(() => {
                 int id = Add(Mark(), Category.Sports).NewsID;
                 Assert.AreEqual(id, NewsInfoControl.Delete(id).NewsID);
                 Assert.AreEqual(0, NewsInfoControl.GetCount(m => m.NewsID == id));
                 Assert.IsNull(NewsInfoControl.GetModel(id));
-                Assert.Catch(() => NewsInfoControl.Delete(id));
+                Assert.IsNull(NewsInfoControl.Delete(id));
             });
         }
 
