@@ -19,15 +19,15 @@ namespace NewsInfo {
         }
 
 
-        private NewsCatgoryType c;
+        private NewsCatgoryType _NewsCategory;
 
         /// <summary>
         /// 新闻分类枚举
         /// </summary>
         public NewsCatgoryType NewsCategory
         {
-            get { return c; }
-            set { c = value; }
+            get { return _NewsCategory; }
+            set { _NewsCategory = value; }
         }
 
         /// <summary>
