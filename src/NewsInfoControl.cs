@@ -95,10 +95,9 @@ namespace NewsInfo {
         /// <returns></returns>
         public static NewsInfo GetModel(int id) {
             try {
-                NewsInfo b = (from n in News.Instance.NewsInfo
-                              where n.NewsID == id
-                              select n).FirstOrDefault();
-                return b;
+                return (from n in News.Instance.NewsInfo
+                        where n.NewsID == id
+                        select n).FirstOrDefault();
             } catch (Exception ex) {
                 throw ex;
             }
